@@ -1,0 +1,12 @@
+using System;
+
+namespace UnityStandardAssets.Water
+{
+    [Serializable]
+    public enum WaterQuality
+    {
+        High = 2,
+        Medium = 1,
+        Low = 0,
+    }
+}
