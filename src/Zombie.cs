@@ -110,7 +110,7 @@ public class Zombie : MonoBehaviour
     void ChangeState()
     {
         if (isDie) return;
-        if (isPlayerInViewRange)
+        if (isPlayerInViewRange || isPlayerInChaseRange)
         {
             if (isPlayerInAttackRange)
             {

@@ -399,10 +399,7 @@ public class levelManager : Singlton<levelManager>
     {
         weaponImage.sprite = WeaponImages[WeaponNumber - 2];
         playerWeapons.SelectWeaponLocal(WeaponNumber);
-        if (WeaponNumber == 8)
-        {
-            ammoShow.SetActive(false);
-            ammoBuletLeft.SetActive(false);
-        }
+        ammoShow.SetActive(WeaponNumber != 8);
+        ammoBuletLeft.SetActive(WeaponNumber != 8);
     }
 }
