@@ -29,8 +29,13 @@ public class AdManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
     }
 
-    // The ads follow the ids that GameManager holds: CheckLatestVersion may change them after the start.
     void Update()
+    {
+        LoadAds();
+    }
+
+    // The ads follow the ids that GameManager holds: CheckLatestVersion may change them after the start.
+    void LoadAds()
     {
         GameManager settings = GameManager.Instance;
         if (!settings.isGoogleAds)
@@ -60,6 +65,7 @@ public class AdManager : MonoBehaviour
 
     public void ShowInterstitial()
     {
+        LoadAds();
         if (GameManager.Instance.isGoogleAds && interstitial != null && interstitial.IsLoaded())
         {
             interstitial.Show();
@@ -69,6 +75,7 @@ public class AdManager : MonoBehaviour
 
     public void ShowRewardedVideo()
     {
+        LoadAds();
         if (IsRewardedVideoReady)
         {
             rewardedAd.Show();
