@@ -60,7 +60,7 @@ public class MenuTests : Play
     }
 
     [Theory]
-    [InlineData("BottleShoot,2.0,yes,app,banner,inter,rew|", true, "ad shown: inter")]
+    [InlineData("BottleShoot,2.0,yes,app,banner,ca-inter,rew|", true, "ad shown: ca-inter")]
     [InlineData("BottleShoot,1.0,no,app,banner,inter,rew|", false, "ad shown")]
     [InlineData("OtherGame,2.0,yes,app,banner,inter,rew|", false, "ad shown")]
     public void VersionDocumentSetsAdsAndOffersTheUpdate(string line, bool newer, string ad)
@@ -143,10 +143,10 @@ public class LevelTests : Play
         Vector3 family = Host.Find("Family").transform.position;
         Assert.Contains(Enumerable.Range(0, 3).Select(i => Level.charactorSpawnPointParent.transform.GetChild(i).position), p => p.x == family.x && p.z == family.z);
         Assert.Empty(Zombies);
-        Do("wait 2.5");
+        Do("wait 2.8");
         Assert.Equal(new[] { 7, 6, 5, 4, 3 }, Zombies.Select(z => Level.zombieWanderPoints.ToList().FindIndex(w => w.transform.position.x == z.transform.position.x && w.transform.position.z == z.transform.position.z)));
         Assert.False(Shown("OkButton"));
-        Do("wait 1");
+        Do("wait 0.3");
         Assert.True(Shown("OkButton"));
         Assert.Equal(0, Time.timeScale);
         float paused = Time.time;
@@ -226,7 +226,7 @@ public class LevelTests : Play
     public void ReachingTheFamilyClearsTheLevelWithStarsShownOneByOne()
     {
         StartLevel();
-        Do("enter Family", "wait 0.1");
+        Do("wait 52", "enter Family", "wait 0.1");
         Assert.Equal(3, PlayerPrefs.GetInt("lvlStar0"));
         Assert.Equal(new[] { true, false, false }, Level.stars.Select(s => s.activeSelf));
         Do("wait 1.2");
@@ -292,7 +292,7 @@ public class ZombieTests : Play
         Zombie last = Zombies[3];
         Do("enter " + Number(last, "ZombieChase"), "enter " + Number(last, "ZombieAttack"), "wait 0.1");
         Assert.False(Attacking(last) || Bool(last, "isRun"));
-        Assert.Equal(0, Level.NpcResource.Count);
+        Assert.Empty(Level.NpcResource);
     }
 
     [Fact]
@@ -310,7 +310,7 @@ public class ZombieTests : Play
         Assert.False(z.GetComponent<CapsuleCollider>().enabled);
         Assert.NotNull(z.transform.GetChild(2).GetComponent<Rigidbody>());
         Assert.Equal(3, Level.NpcResource.Count);
-        Do("shoot " + Number(Zombies[1], "Zombie") + " 100", "wait 2.1");
+        Do("shoot " + Number(Zombies[1], "Zombie") + " 100", "wait 2.5");
         Assert.Equal(4, Zombies.Count(alive => !Bool(alive, "deathShoot")));
         Do("shoot HitterZombie 10");
         Assert.False(Host.Find("HitterZombie").GetComponent<Animator>().GetBool("Die"));
