@@ -43,9 +43,17 @@ public static class Host
             {
                 return;
             }
-            if (words[0] == "look" || words[0] == "wait")
+            if (words[0] == "look")
             {
-                Look(words[0] == "look" ? 0 : float.Parse(words[1], CultureInfo.InvariantCulture));
+                Look();
+                return;
+            }
+            if (words[0] == "wait")
+            {
+                for (int i = 0; i < System.Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) / 0.02f); i++)
+                {
+                    Engine.Frame();
+                }
                 return;
             }
             GameObject go = words.Length > 1 ? Find(words[1]) : null;
@@ -117,17 +125,9 @@ public static class Host
         }
     }
 
-    // Runs the frames of that many seconds; with none, prints what a player sees.
-    static void Look(float seconds)
+    // What a player sees: the scene, the time and the active objects.
+    static void Look()
     {
-        for (int i = 0; i < System.Math.Round(seconds / 0.02f); i++)
-        {
-            Engine.Frame();
-        }
-        if (seconds > 0)
-        {
-            return;
-        }
         System.Console.WriteLine($"scene {SceneManager.GetActiveScene().buildIndex}, time {Time.time:0.00}");
         List<(GameObject go, int depth)> active = Active();
         for (int n = 0; n < active.Count; n++)
