@@ -35,6 +35,7 @@ public class AdManager : MonoBehaviour
     }
 
     // The ads follow the ids that GameManager holds: CheckLatestVersion may change them after the start.
+    // An ad object is used once: clearing its id makes the next load create a new one.
     void LoadAds()
     {
         GameManager settings = GameManager.Instance;
@@ -69,7 +70,8 @@ public class AdManager : MonoBehaviour
         if (GameManager.Instance.isGoogleAds && interstitial != null && interstitial.IsLoaded())
         {
             interstitial.Show();
-            interstitial.LoadAd(new AdRequest.Builder().Build());
+            interstitialId = null;
+            LoadAds();
         }
     }
 
@@ -89,6 +91,7 @@ public class AdManager : MonoBehaviour
 
     void HandleRewardedAdClosed(object sender, EventArgs args)
     {
-        rewardedAd.LoadAd(new AdRequest.Builder().Build());
+        rewardedId = null;
+        LoadAds();
     }
 }

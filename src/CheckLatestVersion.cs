@@ -43,6 +43,13 @@ public class CheckLatestVersion : MonoBehaviour
             yield return webRequest;
             webText = webRequest.text;
             int i = (webText.IndexOf("_gm_")) - (webText.IndexOf("_gm"));
+            if (i < 3)
+            {
+                // No document between the markers: try again, as with no connection.
+                yield return new WaitForSeconds(10f);
+                StartCoroutine(GetTextFromWebsite());
+                yield break;
+            }
 
 
             string webData = webText.Substring(webText.IndexOf("_gm") + 3, i - 3);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -65,23 +66,40 @@ public class MenuTests : Play
     [InlineData("OtherGame,2.0,yes,app,banner,inter,rew|", false, "ad shown")]
     public void VersionDocumentSetsAdsAndOffersTheUpdate(string line, bool newer, string ad)
     {
-        HttpListener server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:47811/");
-        server.Start();
-        server.GetContextAsync().ContinueWith(t =>
-        {
-            t.Result.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<p>_gm " + line + " _gm_</p>"));
-            t.Result.Response.Close();
-        });
-        System.Environment.SetEnvironmentVariable("WWW_BASE_URL", "http://127.0.0.1:47811");
-        Host.Start();
-        System.Environment.SetEnvironmentVariable("WWW_BASE_URL", null);
-        server.Stop();
+        StartServing(new[] { "<p>_gm " + line + " _gm_</p>" });
         Assert.Equal(newer, Shown("UpdatePanel"));
         Do("click UpdateButton", "click PlayButton");
         Assert.Equal(newer ? 1 : 0, Count("open https://play.google.com/"));
         Assert.False(Shown("CheckLatestVersion"));
         Assert.Equal(newer ? 1 : 0, Count(ad));
+    }
+
+    [Fact]
+    public void VersionDocumentNotReadIsReadAgainLater()
+    {
+        StartServing(new[] { "<p>not ready</p>", "<p>_gm BottleShoot,1.0,yes,app,banner,later-inter,rew| _gm_</p>" }, "wait 10.1");
+        Assert.False(Shown("CheckLatestVersion"));
+        Do("click PlayButton");
+        Assert.Equal(1, Count("ad shown: later-inter"));
+    }
+
+    // The game starts with its version document served on this machine, one page a request, while the commands run.
+    static void StartServing(string[] pages, params string[] lines)
+    {
+        HttpListener server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:47811/");
+        server.Start();
+        Task.Run(() => pages.ToList().ForEach(page =>
+        {
+            HttpListenerContext context = server.GetContext();
+            context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(page));
+            context.Response.Close();
+        }));
+        System.Environment.SetEnvironmentVariable("WWW_BASE_URL", "http://127.0.0.1:47811");
+        Host.Start();
+        Do(lines);
+        System.Environment.SetEnvironmentVariable("WWW_BASE_URL", null);
+        server.Stop();
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Plain stand-in of the Google Mobile Ads SDK (not the SDK), with only what AdManager calls: an ad with a unit id loads at once, and nothing is bought or paid.
+// Plain stand-in of the Google Mobile Ads SDK (not the SDK), with only what AdManager calls: an ad with a unit id loads at once, an ad object is used once, and nothing is bought or paid.
 using System;
 using UnityEngine;
 
@@ -26,6 +26,7 @@ namespace GoogleMobileAds.Api
     {
         private string adUnitId;
         private bool loaded;
+        private bool shown;
 
         public InterstitialAd(string adUnitId)
         {
@@ -34,7 +35,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            loaded = !string.IsNullOrEmpty(adUnitId);
+            loaded = !shown && !string.IsNullOrEmpty(adUnitId);
         }
 
         public bool IsLoaded()
@@ -47,6 +48,7 @@ namespace GoogleMobileAds.Api
             if (loaded)
             {
                 loaded = false;
+                shown = true;
                 Debug.Log("ad shown: " + adUnitId);
             }
         }
