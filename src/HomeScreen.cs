@@ -11,8 +11,8 @@ public class HomeScreen : MonoBehaviour
     }
     private void Start()
     {
-        this.Unload();
-        base.Invoke("Unload", 5f);
+        Unload();
+        Invoke("Unload", 5f);
     }
     private void Unload()
     {
