@@ -251,7 +251,7 @@ public class levelManager : Singlton<levelManager>
             }
             // instantiting
             Vector3 pos = zombieWanderPoints[longDistanceNode].transform.position;
-            GameObject nz = Instantiate(zombies[UnityEngine.Random.Range(0, zombies.Length)], new Vector3(pos.x, zombieCreateYPos, pos.z), Quaternion.identity);
+            Instantiate(zombies[UnityEngine.Random.Range(0, zombies.Length)], new Vector3(pos.x, zombieCreateYPos, pos.z), Quaternion.identity);
             lastNode.Add(longDistanceNode);
 
         }
